@@ -1,0 +1,2 @@
+Actors = Actors or {}
+table.insert(Actors, { name = "Door" })

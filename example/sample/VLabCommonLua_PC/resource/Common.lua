@@ -1,0 +1,7 @@
+local Common = {}
+
+function Common.Log(message)
+    print("[Lua] " .. message)
+end
+
+return Common
