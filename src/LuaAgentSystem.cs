@@ -152,10 +152,30 @@ namespace SRVLAdapterVLab
 
         void LateUpdate()
         {
+            // Objects queued by AddDelayToDestroy go at the next frame.
+            while (ObjsToDestorylist.Count > 0)
+            {
+                Destroy(ObjsToDestorylist.Dequeue());
+            }
             // LateUpdate ticks agents after every Update in the frame; the optional hook runs
             // after them.
             AgentSystem.AgentSystem.singleton.OnUpdate(Time.deltaTime);
             m_UpdateAction?.Invoke(Time.deltaTime);
+        }
+
+        // While debugging, a button at DebugBtnPos turns the agent system off and on again.
+        void OnGUI()
+        {
+            if (!IsDebug)
+                return;
+            bool enabled = AgentSystem.AgentSystem.singleton.game != null;
+            if (GUI.Button(new Rect(DebugBtnPos.x, DebugBtnPos.y, 160, 40), enabled ? "Disable Lua" : "Enable Lua"))
+            {
+                if (enabled)
+                    DisableAgentSystem();
+                else
+                    EnableAgentSystem();
+            }
         }
 
         private Action<float> m_UpdateAction;

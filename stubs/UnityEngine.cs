@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): a plain host in which src/ runs outside the engine.
-// Objects live in one list; a frame is run by GameObject.SendMessage("LateUpdate").
+// Objects live in one list; a frame is run by GameObject.SendMessage("LateUpdate"), a GUI event by
+// setting Event.current and sending "OnGUI".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -114,6 +115,42 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2();
+    }
+
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
+    }
+
+    public enum EventType { MouseDown, MouseUp }
+
+    /// <summary>The GUI event being handled; a host sets it before it calls OnGUI.</summary>
+    public class Event
+    {
+        public static Event current { get; set; }
+
+        public EventType type;
+        public Vector2 mousePosition;
+    }
+
+    public static class GUI
+    {
+        /// <summary>True when the current event is a mouse-up inside the button.</summary>
+        public static bool Button(Rect position, string text) =>
+            Event.current?.type == EventType.MouseUp && position.Contains(Event.current.mousePosition);
     }
 
     public enum RuntimePlatform { LinuxPlayer, PS4 }

@@ -25,6 +25,35 @@ namespace SRVLAdapterVLab.Tests
         }
 
         [Fact]
+        public void DelayedDestroyHappensAtTheNextFrame()
+        {
+            GameObject go = new GameObject("doomed");
+            LuaAgentSystem.Instance.AddDelayToDestroy(go);
+            Assert.True(go != null);
+
+            LuaAgentSystem.Instance.gameObject.SendMessage("LateUpdate");
+
+            Assert.True(go == null);
+        }
+
+        [Fact]
+        public void DebugButtonTurnsTheAgentSystemOffAndOn()
+        {
+            string copyMap = LabFiles.CopyMap();
+            LuaAgentSystem.Instance.EnterLuaAgentSystem(copyMap);
+            Event.current = new Event { type = EventType.MouseUp, mousePosition = new Vector2(25, 15) };
+
+            LuaAgentSystem.Instance.gameObject.SendMessage("OnGUI");
+            Assert.NotNull(LabFiles.Game);
+
+            LuaAgentSystem.Instance.AddDebugButton(new Vector2(20, 10));
+            LuaAgentSystem.Instance.gameObject.SendMessage("OnGUI");
+            Assert.Null(LabFiles.Game);
+            LuaAgentSystem.Instance.gameObject.SendMessage("OnGUI");
+            Assert.NotNull(LabFiles.Game);
+        }
+
+        [Fact]
         public void NetworkModeNeedsAReachableHost()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
