@@ -68,7 +68,10 @@ namespace SRVLAdapterVLab
             AgentManagerExtension.DestroyAllEntity(AgentSystem.AgentSystem.singleton.manager);
 
             IVLabSceneLoader callBackInstance = LuaCallBack.Instance;
-            callBackInstance.UnLoadScene(OnUnSceneLoaded);
+            if(null != callBackInstance)
+            {
+                callBackInstance.UnLoadScene(OnUnSceneLoaded);
+            }
         }
 
         protected void LoadLua()

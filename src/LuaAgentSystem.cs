@@ -250,6 +250,10 @@ namespace SRVLAdapterVLab
             commanConfig.ParseIni(gamemodeConfigPath, true);
             string ip = LocalIP;
             int port = LocalPort;
+            // Each entry starts from the common scripts and configs, so nothing from an earlier
+            // entry is registered again.
+            List<string> agentsPath = new List<string>(AgentsPath);
+            List<string> componentConfigPathList = new List<string>(CommonComponentConfigPathList);
             Dictionary<string, string> ASDict = commanConfig.GetSectionInfo("AgentSystem");
             // Empty values are skipped, so an empty key keeps its default.
             foreach (KeyValuePair<string, string> keyValue in ASDict)
@@ -265,14 +269,14 @@ namespace SRVLAdapterVLab
                             break;
 
                         case "AgentComp":
-                            CommonComponentConfigPathList.Add(roomPath + "/" + keyValue.Value);
+                            componentConfigPathList.Add(roomPath + "/" + keyValue.Value);
                             break;
 
                         case "AgentActorList":
                             string[] Paths = Directory.GetFiles(roomPath + "/" + keyValue.Value + "/", "*.lua", SearchOption.TopDirectoryOnly);
                             if (Paths == null)
                                 continue;
-                            AgentsPath.AddRange(Paths);
+                            agentsPath.AddRange(Paths);
                             break;
 
                         case "StandAlone":
@@ -281,14 +285,10 @@ namespace SRVLAdapterVLab
                             break;
 
 						case "IP":
-							// IP and Port only take effect when StandAlone was read before them
-							// and is "0".
-							if (m_StandAlone) break;
 							ip = keyValue.Value;
 							break;
 
 						case "Port":
-							if (m_StandAlone) break;
 							// An unparsable port leaves 0, which fails the connection test below.
 							port = 0;
 							int.TryParse(keyValue.Value, out port);
@@ -300,9 +300,9 @@ namespace SRVLAdapterVLab
                 }
             }
 
-			// If the host cannot be reached, it falls back to stand-alone on the local address and
-			// port.
-			if (!m_StandAlone && !CheckNet(ip, port))
+			// Stand-alone, or a host that cannot be reached, runs on the local address and port;
+			// IP and Port count only when StandAlone is "0", wherever they stand in the section.
+			if (m_StandAlone || !CheckNet(ip, port))
 			{
 				m_StandAlone = true;
 				ip = LocalIP;
@@ -340,14 +340,17 @@ namespace SRVLAdapterVLab
             }
 
             string[] luaAgents = Directory.GetFiles(luacommpath, "*.lua", SearchOption.AllDirectories);
+            // Awake has already collected these scripts with the rest of the common folder.
             if (luaAgents != null)
-                AgentsPath.AddRange(luaAgents);
+                foreach (string luaAgent in luaAgents)
+                    if (!agentsPath.Exists(path => Path.GetFullPath(path) == Path.GetFullPath(luaAgent)))
+                        agentsPath.Add(luaAgent);
 
             string[] xmls = Directory.GetFiles(luacommpath, "AgentClassConfig.xml", SearchOption.AllDirectories);
             if (xmls != null)
-                CommonComponentConfigPathList.AddRange(xmls);
+                componentConfigPathList.AddRange(xmls);
             //-------------------------------Agent代码注册才结束------------
-            AgentSystem.AgentSystem.singleton.Init(GamemodePath, AgentsPath.ToArray(), CommonComponentConfigPathList, assemblyList, false, RequirePathList, m_StandAlone, ip, port);
+            AgentSystem.AgentSystem.singleton.Init(GamemodePath, agentsPath.ToArray(), componentConfigPathList, assemblyList, false, RequirePathList, m_StandAlone, ip, port);
         }
 
 		/// <summary>
@@ -358,8 +361,10 @@ namespace SRVLAdapterVLab
 		{
             if (String.IsNullOrEmpty(ipAddress))
                 return false;
-			// Parse runs before the try, so a malformed address throws out of this method.
-			IPAddress ip = IPAddress.Parse(ipAddress);
+			// A host name or a malformed address gives false too.
+			IPAddress ip;
+			if (!IPAddress.TryParse(ipAddress, out ip))
+				return false;
 			try
 			{
 				IPEndPoint ipEndpoint = new IPEndPoint(ip, portNum);

@@ -39,7 +39,7 @@ namespace AgentSystem
             lua = new Lua();
             lua.RegisterFunction("print", typeof(Debug).GetMethod(nameof(Debug.Log)));
             lua["package.path"] = string.Concat(requirePaths.Select(p => p + "?.lua;")) + lua["package.path"];
-            foreach (string agentPath in agentPaths.Distinct())
+            foreach (string agentPath in agentPaths)
                 lua.DoFile(agentPath);
             game = new AgentGame { insTable = lua.DoFile(gamePath)?.FirstOrDefault() as LuaTable };
             this.standAlone = standAlone;

@@ -16,6 +16,7 @@ namespace SRVLAdapterVLab.Tests
             Assert.True(enteredBeforeFinish);
             Assert.Equal(true, LabFiles.Game["preloaded"]);
             Assert.Equal(true, LabFiles.Game["actorLoaded"]);
+            Assert.Equal(1L, LabFiles.Game["commonRuns"]);
             LuaAgentSystem host = LuaAgentSystem.Instance;
             copyMap.ExitCopyMap();
             Assert.True(host == null);

@@ -16,7 +16,7 @@ namespace SRVLAdapterVLab.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void WriteCommonLuaPackage()
         {
-            Write("VLabCommonLua_PC/resource/Common.lua", "Common = { loaded = true }");
+            Write("VLabCommonLua_PC/resource/Common.lua", "Common = { loaded = true, runs = (Common and Common.runs or 0) + 1 }");
             LuaAgentSystem.LabObjPackagePath = Root;
         }
 
@@ -33,8 +33,8 @@ namespace SRVLAdapterVLab.Tests
         {
             string path = Path.Combine(Root, Guid.NewGuid().ToString());
             Write(path + "/Agent/GModeConfig_StanAlone.ini", "[AgentSystem]\nAgentGame=Game.lua\nAgentActorList=Actor\n" + agentSystemIni);
-            Write(path + "/Agent/Actor/Actor.lua", "ActorLoaded = Common.loaded");
-            Write(path + "/Agent/Game.lua", "local Game = { actorLoaded = ActorLoaded }\n"
+            Write(path + "/Agent/Actor/Actor.lua", "ActorLoaded = Common.loaded ActorRuns = (ActorRuns or 0) + 1");
+            Write(path + "/Agent/Game.lua", "local Game = { actorLoaded = ActorLoaded, commonRuns = Common.runs, actorRuns = ActorRuns }\n"
                 + (preload ? "function Game:OnPreload(complete, progress) self.preloaded = true complete() end\n" : "")
                 + "function Game:OnEnter() self.entered = true end\n"
                 + "function Game:OnUpdate(deltaTime) self.updates = (self.updates or 0) + 1 end\n"

@@ -51,6 +51,8 @@ namespace SRVLAdapterVLab.Tests
             Assert.Null(LabFiles.Game);
             LuaAgentSystem.Instance.gameObject.SendMessage("OnGUI");
             Assert.NotNull(LabFiles.Game);
+            Assert.Equal(1L, LabFiles.Game["actorRuns"]);
+            Assert.Equal(1L, LabFiles.Game["commonRuns"]);
         }
 
         [Fact]
@@ -68,6 +70,9 @@ namespace SRVLAdapterVLab.Tests
             LuaAgentSystem.Instance.EnterLuaAgentSystem(copyMap);
             Assert.True(LuaAgentSystem.Instance.StandAlone);
             Assert.False(LuaAgentSystem.Instance.CheckNet("", 1));
+
+            LuaAgentSystem.Instance.EnterLuaAgentSystem(LabFiles.CopyMap(agentSystemIni: "StandAlone=0\nIP=localhost"));
+            Assert.True(LuaAgentSystem.Instance.StandAlone);
         }
     }
 }
