@@ -290,7 +290,6 @@ namespace SRVLAdapterVLab
 
 						case "Port":
 							// An unparsable port leaves 0, which fails the connection test below.
-							port = 0;
 							int.TryParse(keyValue.Value, out port);
 							break;
 
@@ -314,8 +313,7 @@ namespace SRVLAdapterVLab
             aseDllIniFile.ParseIni(Application.streamingAssetsPath + "/Config/ASEDllConfig.ini");
             string tmpValue = aseDllIniFile.GetString("ASEDllConfig", "Count");
             int count = 0;
-            bool success = int.TryParse(tmpValue, out count);
-            if (success)
+            if (int.TryParse(tmpValue, out count))
             {
                 // Assemblies are named by keys ASEDllName1 to ASEDllName<Count>; missing or empty
                 // entries are skipped.
