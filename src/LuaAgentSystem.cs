@@ -107,17 +107,17 @@ namespace SRVLAdapterVLab
             // Set only when no caller has assigned a list before Awake.
             if (RequirePathList == null)
             {
-                string p1 = null;
+                string requirePath = null;
 
                 if (Application.platform == RuntimePlatform.PS4)
-                    p1 = LabObjPackagePath + "/VLabCommonLua_PS4/resource/";
+                    requirePath = LabObjPackagePath + "/VLabCommonLua_PS4/resource/";
                 else
                 {
-                    p1 = LabObjPackagePath + "/VLabCommonLua_PC/resource/";
+                    requirePath = LabObjPackagePath + "/VLabCommonLua_PC/resource/";
                 }
 
                 RequirePathList = new List<string>();
-                RequirePathList.Add(p1);
+                RequirePathList.Add(requirePath);
                 
             }
 
